@@ -75,7 +75,7 @@ internal class KarmicPotentialForAllMod : BaseUnityPlugin
             robolockMSC = false;
         }
         int karmaRequirement = -1;
-        bool parseSucceeded = false;
+        bool enoughKarma = false;
 
         if (int.TryParse(self.karmaRequirements[(self.letThroughDir ? 0 : 1)].value,
             System.Globalization.NumberStyles.Any,
@@ -84,8 +84,8 @@ internal class KarmicPotentialForAllMod : BaseUnityPlugin
         {
             // Gate requirement strings hold the karma level one-based while karma is zero-based,
             // so a requirement of "3" passes at karma 2 or more. Requirements that do not parse as
-            // a number leave parseSucceeded false.
-            parseSucceeded = karmaRequirement - 1 <= karma;
+            // a number leave enoughKarma false.
+            enoughKarma = karmaRequirement - 1 <= karma;
         }
         bool expeditionOverride;
         if (ModManager.MSC && ModManager.Expedition && self.room.game.rainWorld.ExpeditionMode)
@@ -110,7 +110,7 @@ internal class KarmicPotentialForAllMod : BaseUnityPlugin
         }
         // Any single route opens the gate: the RoboLock rule, enough karma, an already unlocked
         // gate, or the expedition exception.
-        return (robolockMSC || parseSucceeded) || self.unlocked || expeditionOverride;
+        return (robolockMSC || enoughKarma) || self.unlocked || expeditionOverride;
     }
     public void PlayerEdit(On.Player.orig_Update orig, Player self, bool eu)
     {
