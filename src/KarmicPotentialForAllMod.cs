@@ -159,34 +159,34 @@ internal class KarmicPotentialForAllMod : BaseUnityPlugin
                 if (grabbedScav != null)
                 {
                     // The preview is clamped to 0..9. Saved karma 4 plus potential 3 shows 7.
-                    int num = Mathf.Clamp((self.abstractCreature.world.game.session as StoryGameSession).saveState.deathPersistentSaveData.karma + grabbedScav.abstractCreature.karmicPotential, 0, 9);
+                    int preview = Mathf.Clamp((self.abstractCreature.world.game.session as StoryGameSession).saveState.deathPersistentSaveData.karma + grabbedScav.abstractCreature.karmicPotential, 0, 9);
                     // The displayed cap starts at 5, rises to at least 6 once the previewed karma
                     // exceeds 4, never falls below the player's cap clamped to 4..9, and never
                     // falls below the previewed karma. Previewed 7 with cap 4 gives (7, 7).
-                    int num2 = 5;
-                    if (num > 4)
+                    int previewCap = 5;
+                    if (preview > 4)
                     {
-                        num2 = Mathf.Max(6, num);
+                        previewCap = Mathf.Max(6, preview);
                     }
-                    num2 = Mathf.Max(num2, Mathf.Clamp(self.KarmaCap, 4, 9));
-                    if (num > num2)
+                    previewCap = Mathf.Max(previewCap, Mathf.Clamp(self.KarmaCap, 4, 9));
+                    if (preview > previewCap)
                     {
-                        num2 = num;
+                        previewCap = preview;
                     }
                     self.room.game.cameras[0].hud.karmaMeter.ClearScavengerFlash();
-                    self.room.game.cameras[0].hud.karmaMeter.displayKarma = new RWCustom.IntVector2(num, num2);
+                    self.room.game.cameras[0].hud.karmaMeter.displayKarma = new RWCustom.IntVector2(preview, previewCap);
                 }
                 else
                 {
-                    int num3 = self.room.game.cameras[0].hud.karmaMeter.displayKarma.x;
-                    int num4 = Mathf.Min(self.Karma, self.KarmaCap);
+                    int shown = self.room.game.cameras[0].hud.karmaMeter.displayKarma.x;
+                    int karma = Mathf.Min(self.Karma, self.KarmaCap);
                     // When the meter still shows a value above the real karma, the scavenger was
                     // just let go, so the drop flash plays before the meter reverts.
-                    if (num3 > num4)
+                    if (shown > karma)
                     {
                         self.room.game.cameras[0].hud.karmaMeter.DropScavengerFlash();
                     }
-                    self.room.game.cameras[0].hud.karmaMeter.displayKarma = new RWCustom.IntVector2(num4, Mathf.Clamp(self.KarmaCap, 4, 9));
+                    self.room.game.cameras[0].hud.karmaMeter.displayKarma = new RWCustom.IntVector2(karma, Mathf.Clamp(self.KarmaCap, 4, 9));
                 }
                 // The sprite is rebuilt from displayKarma because changing that value alone does
                 // not redraw the symbol.
